@@ -346,15 +346,8 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				// Returns nothing when there are no more favorites than stepId, even if some
-				// favorites match that step.
-				if (_correctionFavoritesCache.Count > stepId)
-				{
-					return _correctionFavoritesCache.Where(x => x.BendProcessStep == stepId).ToList();
-				}
+				return _correctionFavoritesCache.Where(x => x.BendProcessStep == stepId).ToList();
 			}
-
-			return result;
 		}
 
 		public string GetBendPartComment(string bendPartId)

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using BrilaRo.GatewayClient.HttpRequestExecutor;
 using BrilaRo.Models;
 using Telnevel.Bending.Shared.DTOs;
+using Telnevel.Bending.Shared.Notifications;
 using Plugin.Connectivity;
 using Newtonsoft.Json;
 using Xamarin.Forms;
@@ -393,7 +394,7 @@ namespace BrilaRo.GatewayClient
 
         private CorrectionActionDto MapCorrection(Correction correction)
         {
-            return new CorrectionActionDto(correction.CorrectionType, correction.CorrectionValue, correction.OvertakeMode);
+            return new CorrectionActionDto(correction.CorrectionType, correction.CorrectionValue, (int)correction.OvertakeMode);
         }
 
         private List<ProductionStep> MapProductionSteps(List<ProductionStepDto> steps)

@@ -12,10 +12,6 @@ namespace BrilaRo.GatewayClient
 		/// Tracks the state last reported through MachineConnectionChanged.
 		/// </summary>
 		bool IsConnected { get; }
-		/// <summary>
-		/// Must be called before Start; the receiver connects to this address and sends this key.
-		/// </summary>
-		void Configure(Uri serverAddress, string pairingKey);
 		void Start();
 		Task Stop();
 

@@ -7,7 +7,6 @@ using BrilaRo.GatewayClient;
 using BrilaRo.Localization;
 using BrilaRo.Messaging;
 using BrilaRo.Models;
-using BrilaRo.Settings;
 using BrilaRo.ViewModels;
 using Xamarin.Forms;
 

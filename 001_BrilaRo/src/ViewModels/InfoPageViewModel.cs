@@ -438,7 +438,7 @@ namespace BrilaRo.ViewModels
             Comment = DataManager.GetBendPartComment(CurrentBendPartName);
             Current2DImage = DataManager.GetBendPart2DPreview(CurrentBendPartName);
             Current3DImage = DataManager.GetBendPart3DPreview(CurrentBendPartName);
-            ProducibilityImage = DataManager.GetImage(MachineProxy.IsBendPartProducible? ImageResourceType.Producible : ImageResourceType.NotProducible, true);
+            ProducibilityImage = DataManager.GetImage(MachineProxy.IsBendPartProducible? ImageResourceType.GreenLight : ImageResourceType.RedLight, true);
         }
         protected override void OnConnectionStateChanged()
         {

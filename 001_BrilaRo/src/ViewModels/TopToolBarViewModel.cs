@@ -193,13 +193,13 @@ namespace BrilaRo.ViewModels
             {
                 // Writes the field directly, bypassing the public setter, so a state reported by
                 // the machine is not sent back as a toggle request.
-                SetObservableProperty( ref _isLowerToolClampOn , state.LowerToolClampState.Value );
+                SetObservableProperty( ref _isLowerToolClampOn , state.LowerToolClampState.Value , nameof( IsLowerToolClampOn ) );
             }
 
             IsUpperToolClampAvailable = state.UpperToolClampState != null;
             if( IsUpperToolClampAvailable )
             {
-                SetObservableProperty( ref _isUpperToolClampOn , state.UpperToolClampState.Value );
+                SetObservableProperty( ref _isUpperToolClampOn , state.UpperToolClampState.Value , nameof( IsUpperToolClampOn ) );
             }
 
             StateSummary = state.MachineDescription;
