@@ -36,9 +36,10 @@ namespace DeviceHost
             }
             foreach (var dialog in _host.Dialogs)
             {
-                lines.Add(dialog is AlertArguments alert
-                    ? $"[alert] {alert.Title}: {alert.Message} <{alert.Accept}>" + (alert.Cancel == null ? "" : $" <{alert.Cancel}>")
-                    : $"[action sheet] {((ActionSheetArguments)dialog).Title} " + string.Join(" ", ((ActionSheetArguments)dialog).Buttons.Select(x => $"<{x}>")));
+                var (kind, text, buttons) = dialog is AlertArguments alert
+                    ? ("alert", $"{alert.Title}: {alert.Message}", new[] { alert.Accept, alert.Cancel })
+                    : ("action sheet", ((ActionSheetArguments)dialog).Title, ((ActionSheetArguments)dialog).Buttons);
+                lines.Add($"[{kind}] {text} " + string.Join(" ", buttons.Where(x => x != null).Select(x => $"<{x}>")));
             }
             return string.Join(Environment.NewLine, lines);
         }

@@ -71,6 +71,11 @@ namespace Gateway
         }
 
         /// <summary>
+        /// Completes when the process is asked to end (Ctrl+C, SIGTERM).
+        /// </summary>
+        public Task WaitForShutdownAsync() => _web.WaitForShutdownAsync();
+
+        /// <summary>
         /// From now on every call answers 401 and the socket refuses the handshake.
         /// </summary>
         public void Revoke()

@@ -33,13 +33,16 @@ foreach (var part in server.Machine.AvailableParts(0, int.MaxValue))
 Console.WriteLine($"Gateway stand-in ({(options.UsePolling ? "polling" : "socket")} mode), QR codes in {Path.GetFullPath(qrDirectory)}");
 Console.WriteLine("Pairing code: " + server.PairingCode);
 
-string line;
-while ((line = Console.ReadLine()) != null)
+_ = Task.Run(() =>
 {
-    if (line.Trim() == "revoke")
+    string line;
+    while ((line = Console.ReadLine()) != null)
     {
-        server.Revoke();
-        Console.WriteLine("Pairing key revoked");
+        if (line.Trim() == "revoke")
+        {
+            server.Revoke();
+            Console.WriteLine("Pairing key revoked");
+        }
     }
-}
-await Task.Delay(Timeout.Infinite);
+});
+await server.WaitForShutdownAsync();
