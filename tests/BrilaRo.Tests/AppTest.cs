@@ -77,6 +77,8 @@ namespace BrilaRo.Tests
             Assert.True(error == null, error + "\n" + Show());
         }
 
+        protected BrilaRo.MachineProxy.MachineProxy Proxy => (BrilaRo.MachineProxy.MachineProxy)DependencyService.Get<BrilaRo.MachineProxy.IMachineProxy>();
+
         protected string Show() => Read(_screen.Show);
 
         protected T Read<T>(Func<T> read) => Host.Ui.Invoke(read);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using BrilaRo.Models;
 using BrilaRo.ViewModels;
 using Gateway;
@@ -104,12 +105,13 @@ namespace BrilaRo.Tests
             Assert.False(Read(() => bar.GotoInfo.CanExecute(null)));
 
             Do("tap", "GotoLoad");
-            Until(() => Vm<MainPageViewModel>().Screen == AppState.Load && Gateway.Machine.View == EMachineStateView.Load);
+            // The app has read the machine's new view, so it won't take it again after the next tap.
+            Until(() => Vm<MainPageViewModel>().Screen == AppState.Load && Proxy.CurrentMachineState == MachineState.Load);
             Do("tap", "GotoTools");
             Until(() => Vm<MainPageViewModel>().Screen == AppState.Tools);
             Assert.Equal(EMachineStateView.Load, Gateway.Machine.View);
             Do("tap", "GotoProduction");
-            Until(() => Vm<MainPageViewModel>().Screen == AppState.Production && Gateway.Machine.View == EMachineStateView.Production);
+            Until(() => Vm<MainPageViewModel>().Screen == AppState.Production && Proxy.CurrentMachineState == MachineState.Production);
             Do("tap", "GotoInfo");
             Until(() => Vm<MainPageViewModel>().Screen == AppState.Info);
         }
@@ -206,13 +208,13 @@ namespace BrilaRo.Tests
         }
 
         [Fact]
-        public void Job11_Language_TakesTheGatewaysLanguage()
+        public async Task Job11_Language_TakesTheGatewaysLanguage()
         {
             Pair(language: "zh-TW");
             Until(() => Vm<BottomToolBarViewModel>().Translator.InfoButtonLabel == "資訊");
             Do("tap", "Disconnect");
             Until(() => Vm<MainPageViewModel>().Screen == AppState.Pairing);
-            Gateway.DisposeAsync().AsTask().Wait();
+            await Gateway.DisposeAsync();
 
             Pair(language: "de-DE");
 

@@ -85,7 +85,7 @@ namespace BrilaRo.Tests
         }
 
         [Fact]
-        public void NotificationPoller_RaisesABatchInOrderUntilAnInvalidMessage()
+        public async Task NotificationPoller_RaisesABatchInOrderUntilAnInvalidMessage()
         {
             var gateway = DispatchProxy.Create<IGatewayApiClient, FakeGatewayClient>();
             var fake = (FakeGatewayClient)(object)gateway;
@@ -102,7 +102,7 @@ namespace BrilaRo.Tests
 
             poller.Start();
             Until(() => events.Count >= 5);
-            poller.Stop().Wait();
+            await poller.Stop();
 
             Assert.Equal(new[] { "connected True", "features", "part", "step", "connected False" }, events.Take(5));
         }
