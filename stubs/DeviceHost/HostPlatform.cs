@@ -29,7 +29,7 @@ namespace DeviceHost
 
         public override void Post(SendOrPostCallback callback, object state) => _queue.Add((callback, state));
 
-        public override void Send(SendOrPostCallback callback, object state) => Invoke(() => { callback(state); return 0; });
+        public override void Send(SendOrPostCallback callback, object state) => Invoke(() => callback(state));
 
         public T Invoke<T>(Func<T> work)
         {

@@ -101,7 +101,8 @@ namespace Gateway
             var stepChanged = false;
             lock (_lock)
             {
-                if (Part(name) == null)
+                var part = Part(name);
+                if (part == null)
                 {
                     return false;
                 }
@@ -118,7 +119,7 @@ namespace Gateway
                     }
                 }
                 HasPendingChanges = false;
-                _data.CurrentBendPart = Part(name).Name;
+                _data.CurrentBendPart = part.Name;
                 stepChanged = Step != 1;
                 Step = 1;
             }

@@ -101,9 +101,9 @@ namespace BrilaRo.Tests
         /// <summary>
         /// Waits for an alert with that message and answers it.
         /// </summary>
-        protected void AnswerAlert(string message)
+        protected void AnswerAlert(string message, int seconds = 10)
         {
-            Until(() => Host.Dialogs.OfType<AlertArguments>().Any(x => x.Message == message));
+            Until(() => Host.Dialogs.OfType<AlertArguments>().Any(x => x.Message == message), seconds);
             Do("answer", Host.Dialogs.OfType<AlertArguments>().First().Cancel);
         }
 
@@ -128,7 +128,7 @@ namespace BrilaRo.Tests
             }
             if (Vm<MainPageViewModel>().Screen != AppState.Pairing)
             {
-                Read(() => { Vm<TopToolBarViewModel>().Disconnect.Execute(null); return 0; });
+                Host.Ui.Invoke(() => Vm<TopToolBarViewModel>().Disconnect.Execute(null));
             }
             Until(() => Vm<MainPageViewModel>().Screen == AppState.Pairing && !Vm<MainPageViewModel>().IsWaiting);
             Gateway?.DisposeAsync().AsTask().Wait();

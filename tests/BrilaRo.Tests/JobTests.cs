@@ -244,17 +244,11 @@ namespace BrilaRo.Tests
             Do("tap", "PairWithMachine");
             Assert.True(Vm<MainPageViewModel>().IsWaiting);
 
-            AnswerAlertWithin(25, Vm<MainPageViewModel>().Translator.StateChangeError);
+            AnswerAlert(Vm<MainPageViewModel>().Translator.StateChangeError, 25);
             Assert.Equal(AppState.Info, Vm<MainPageViewModel>().Screen);
             Do("tap", "Disconnect");
             // Lets the connection attempts, which wait 5 s between tries, see the disconnect.
             Thread.Sleep(5500);
-        }
-
-        void AnswerAlertWithin(int seconds, string message)
-        {
-            Until(() => Host.Dialogs.OfType<Xamarin.Forms.Internals.AlertArguments>().Any(x => x.Message == message), seconds);
-            AnswerAlert(message);
         }
     }
 }

@@ -55,18 +55,17 @@ namespace BrilaRo.ViewModels
                 { MessagingConstants.BendProcessStepChanged, OnBendProcessStepChanged },
                 { MessagingConstants.LanguageChanged, OnLanguageChanged },
             };
+            // The bound texts follow a new language on every page, shown or not.
+            MessagingCenter.Subscribe<BrilaRo.MachineProxy.MachineProxy>(this, MessagingConstants.LanguageChanged, sender =>
+            {
+                RunOnUiThread(() => OnPropertyChanged(nameof(Translator)));
+            });
             foreach (var hook in hooks)
             {
                 MessagingCenter.Subscribe<BrilaRo.MachineProxy.MachineProxy>(this, hook.Key, sender =>
                 {
                     RunOnUiThread(() =>
                     {
-                        // The bound texts follow a new language on every page, shown or not.
-                        if (hook.Key == MessagingConstants.LanguageChanged)
-                        {
-                            OnPropertyChanged(nameof(Translator));
-                        }
-
                         if (IsVisibleIn(MachineProxy.CurrentAppState))
                         {
                             hook.Value();
