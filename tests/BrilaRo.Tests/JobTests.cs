@@ -36,6 +36,9 @@ namespace BrilaRo.Tests
             StartGateway();
             Do("type", "PairingCode " + Gateway.PairingCode + "|5082");
             Assert.False(Read(() => Vm<PairingPageViewModel>().PairWithMachine.CanExecute(null)));
+            Do("type", "PairingCode 127.0.0.1|70000|" + Gateway.PairingCode.Split('|', 3)[2]);
+            Do("tap", "PairWithMachine");
+            AnswerAlert(Vm<PairingPageViewModel>().Translator.PairingFailed);
 
             Pair();
             Gateway.Machine.SwitchFeature("Laser", true);
@@ -219,6 +222,12 @@ namespace BrilaRo.Tests
             Pair(language: "de-DE");
 
             Until(() => Vm<BottomToolBarViewModel>().Translator.InfoButtonLabel == "Info");
+            Do("tap", "Disconnect");
+            Until(() => Vm<MainPageViewModel>().Screen == AppState.Pairing);
+            await Gateway.DisposeAsync();
+
+            // A name that is no culture keeps the language and the rest of the sync.
+            Pair(language: "German (Germany)");
         }
 
         [Fact]

@@ -99,12 +99,13 @@ namespace BrilaRo.Tests
             poller.BendPartChanged += (sender, args) => events.Enqueue("part");
             poller.MachineStateChanged += (sender, args) => events.Enqueue("view");
             poller.BendProcessChanged += (sender, args) => events.Enqueue("step");
+            poller.PairingKeyRevoked += (sender, args) => events.Enqueue("revoked");
 
             poller.Start();
-            Until(() => events.Count >= 5);
+            Until(() => events.Count >= 6);
             await poller.Stop();
 
-            Assert.Equal(new[] { "connected True", "features", "part", "step", "connected False" }, events.Take(5));
+            Assert.Equal(new[] { "connected True", "features", "part", "step", "connected False", "revoked" }, events.Take(6));
         }
 
         [Fact]
@@ -181,6 +182,10 @@ namespace BrilaRo.Tests
             QrCode.WritePgm(qrCode, "Housing-B200");
             Do("tap", "GotoLoad");
             Until(() => Vm<MainPageViewModel>().Screen == AppState.Load);
+            Do("tap", "ScanQRCode");
+            Until(() => Host.Navigation.CurrentPage is ZXing.Net.Mobile.Forms.ZXingScannerPage);
+            Do("back");
+            Until(() => !(Host.Navigation.CurrentPage is ZXing.Net.Mobile.Forms.ZXingScannerPage));
 
             Do("tap", "ScanQRCode");
             Until(() => Host.Navigation.CurrentPage is ZXing.Net.Mobile.Forms.ZXingScannerPage);

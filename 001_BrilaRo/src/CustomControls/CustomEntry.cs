@@ -10,7 +10,7 @@ namespace BrilaRo.CustomControls
         /// <summary>
         /// Defaults to false, and bindings flow one way from the source into the control.
         /// </summary>
-        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create("IsReadOnly", typeof(bool), typeof(bool), false, BindingMode.OneWay);
+        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create("IsReadOnly", typeof(bool), typeof(CustomEntry), false, BindingMode.OneWay);
 
         public bool IsReadOnly
         {

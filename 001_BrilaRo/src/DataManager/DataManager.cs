@@ -23,6 +23,7 @@ namespace BrilaRo.DataManager
 		ImageSource _cached2DImage;
 		ImageSource _cached3DImage;
 		List<CorrectionFavorite> _correctionFavoritesCache = new List<CorrectionFavorite>();
+		string _correctionFavoritesBendPartId;
 
 		readonly Dictionary<MachineFeature, ImageSource> _enabledMachineFeatureIcons = new Dictionary<MachineFeature, ImageSource>();
 		readonly Dictionary<MachineFeature, ImageSource> _disabledMachineFeatureIcons = new Dictionary<MachineFeature, ImageSource>();
@@ -120,15 +121,16 @@ namespace BrilaRo.DataManager
 		{
 			lock (_lock)
 			{
-				// Keyed by nothing: bendPartId is ignored, so the previous part's favorites are
-				// replaced.
+				// Only one part's favorites are kept, so the previous part's favorites are replaced.
 				_correctionFavoritesCache = corrections;
+				_correctionFavoritesBendPartId = bendPartId;
 			}
 		}
 
 		public ImageSource GetBendPart2DPreview(string bendPartId)
 		{
-			// Checked outside the lock, so the lock below still guards the id comparison.
+			// Checked outside the lock; the comparison below reads the part null-safely in case
+			// ClearCache ran in between.
 			if (string.IsNullOrEmpty(bendPartId) || _cachedBendPart == null)
 			{
 				return null;
@@ -136,7 +138,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId)
+				if (_cachedBendPart?.Id == bendPartId)
 				{
 					return _cached2DImage;
 				}
@@ -154,7 +156,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId)
+				if (_cachedBendPart?.Id == bendPartId)
 				{
 					return _cached3DImage;
 				}
@@ -172,7 +174,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId && _cachedBendProcess.Count > stepId)
+				if (_cachedBendPart?.Id == bendPartId && _cachedBendProcess.Count > stepId)
 				{
 					return _cachedBendProcess[stepId];
 				}
@@ -192,7 +194,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId)
+				if (_cachedBendPart?.Id == bendPartId)
 				{
 					return _cachedBendPart.ToolSetups;
 				}
@@ -227,7 +229,7 @@ namespace BrilaRo.DataManager
 
 		public ImageSource GetPreviewOfAvailableBendPart(string bendPartId)
 		{
-			if (string.IsNullOrEmpty(bendPartId) || _cachedBendPart == null)
+			if (string.IsNullOrEmpty(bendPartId))
 			{
 				return null;
 			}
@@ -254,7 +256,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId && _cachedSetupImages.Count > stepId)
+				if (_cachedBendPart?.Id == bendPartId && _cachedSetupImages.Count > stepId)
 				{
 					return _cachedSetupImages[stepId];
 				}
@@ -272,7 +274,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId && _cachedLowerToolImages.Count > stepId)
+				if (_cachedBendPart?.Id == bendPartId && _cachedLowerToolImages.Count > stepId)
 				{
 					return _cachedLowerToolImages[stepId];
 				}
@@ -290,7 +292,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId && _cachedUpperToolImages.Count > stepId)
+				if (_cachedBendPart?.Id == bendPartId && _cachedUpperToolImages.Count > stepId)
 				{
 					return _cachedUpperToolImages[stepId];
 				}
@@ -308,7 +310,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId)
+				if (_cachedBendPart?.Id == bendPartId)
 				{
 					return _cachedSetupImages.Count;
 				}
@@ -326,7 +328,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId)
+				if (_cachedBendPart?.Id == bendPartId)
 				{
 					return _cachedBendProcess.Count;
 				}
@@ -339,7 +341,7 @@ namespace BrilaRo.DataManager
 		{
 			var result = new List<CorrectionFavorite>();
 
-			if (string.IsNullOrEmpty(bendPartId) || stepId < 0 || _correctionFavoritesCache == null)
+			if (string.IsNullOrEmpty(bendPartId) || stepId < 0 || _correctionFavoritesCache == null || _correctionFavoritesBendPartId != bendPartId)
 			{
 				return result;
 			}
@@ -359,7 +361,7 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				if (_cachedBendPart.Id == bendPartId)
+				if (_cachedBendPart?.Id == bendPartId)
 				{
 					return _cachedBendPart.Comment;
 				}
@@ -397,8 +399,8 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				var allSetups = _cachedBendPart.ToolSetups.SelectMany(x => x).ToList();
-				if (_cachedBendPart.Id == bendPartId && allSetups.Count > stepId)
+				var allSetups = _cachedBendPart?.ToolSetups.SelectMany(x => x).ToList();
+				if (_cachedBendPart?.Id == bendPartId && allSetups.Count > stepId)
 				{
 					return allSetups[stepId].UpperToolSetup.ToolPosition;
 				}
@@ -416,8 +418,8 @@ namespace BrilaRo.DataManager
 
 			lock (_lock)
 			{
-				var allSetups = _cachedBendPart.ToolSetups.SelectMany(x => x).ToList();
-				if (_cachedBendPart.Id == bendPartId && allSetups.Count > stepId)
+				var allSetups = _cachedBendPart?.ToolSetups.SelectMany(x => x).ToList();
+				if (_cachedBendPart?.Id == bendPartId && allSetups.Count > stepId)
 				{
 					return allSetups[stepId].LowerToolSetup.ToolPosition;
 				}
@@ -437,8 +439,9 @@ namespace BrilaRo.DataManager
 				_cachedUpperToolImages.Clear();
 				_cachedLowerToolImages.Clear();
 				_cachedBendProcess.Clear();
-				// Also clears the available-parts list, but not the correction favorites.
+				// Also clears the available-parts list and the correction favorites.
 				_availableBendParts.Clear();
+				_correctionFavoritesBendPartId = null;
 			}
 		}
 	}

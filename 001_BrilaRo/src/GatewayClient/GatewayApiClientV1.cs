@@ -48,9 +48,9 @@ namespace BrilaRo.GatewayClient
         /// </summary>
         public void Configure(Uri gatewayUrl, string pairingKey, Action handlePairingKeyRevocation)
         {
-            // OriginalString keeps the URL as given, so a trailing slash would produce a double
-            // slash in the paths built below.
-            _apiUrl = gatewayUrl.OriginalString;
+            // OriginalString keeps the URL as given; a trailing slash is trimmed, since the paths
+            // built below start with one.
+            _apiUrl = gatewayUrl.OriginalString.TrimEnd('/');
             _gatewayUrl = gatewayUrl;
 
             _httpRequestExecutor.Configure(_clientId, pairingKey, handlePairingKeyRevocation);
@@ -217,9 +217,8 @@ namespace BrilaRo.GatewayClient
                 if (!string.IsNullOrEmpty(response))
                 {
                     var dto = JsonConvert.DeserializeObject<List<CorrectionFavoriteDto>>(response);
-                    // Deferred Select: a null element in the list throws when the caller
-                    // enumerates, outside this try.
-                    return this.MapCorrectionFavorites(dto);
+                    // Mapped here, inside the try, so a null element yields the fallback.
+                    return this.MapCorrectionFavorites(dto).ToList();
                 }
             }
             catch (Exception e)

@@ -120,10 +120,10 @@ namespace BrilaRo.GatewayClient
                     this.BendProcessChanged?.Invoke(this, EventArgs.Empty);
                     break;
 
-                // Only marks the connection as lost; the PairingKeyRevoked event is not raised
-                // here.
+                // Marks the connection as lost, then raises PairingKeyRevoked.
                 case MessageTypes.PairingKeyRevoked:
                     this.OnConnectionStateChanged(false);
+                    this.PairingKeyRevoked?.Invoke(this, EventArgs.Empty);
                     break;
 
                 default:

@@ -77,6 +77,8 @@ namespace BrilaRo.Localization
 
         string PairingKeyRevoked { get; }
 
+        string PairingFailed { get; }
+
         string InvalidCorrection { get; }
 
         string Cancel { get; }

@@ -91,6 +91,8 @@ namespace BrilaRo.Localization
 
         public string PairingKeyRevoked => Get(nameof(PairingKeyRevoked));
 
+        public string PairingFailed => Get(nameof(PairingFailed));
+
         public string InvalidCorrection => Get(nameof(InvalidCorrection));
 
         public string Cancel => Get(nameof(Cancel));

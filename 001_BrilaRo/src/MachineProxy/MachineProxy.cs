@@ -120,7 +120,7 @@ namespace BrilaRo.MachineProxy
 		    {
 		        _keepTryingToConnect = true;
 
-		        if (IsConnected)
+		        if (_machineNotificationReceiver != null)
 		        {
 		            await _machineNotificationReceiver.Stop();
 		            _machineNotificationReceiver = null;
@@ -506,14 +506,19 @@ namespace BrilaRo.MachineProxy
 
 	    private void SyncLanguage()
 	    {
-	        // Unlike the other sync methods there is no try/catch here; a bad culture name or a
-	        // gateway error propagates to the connection handler.
-	        var culture = new CultureInfo(_apiClient.GetCurrentLanguage());
-	        if (!_translator.Culture.Equals(culture))
+	        try
 	        {
-	            _translator.Culture = culture;
+	            var culture = new CultureInfo(_apiClient.GetCurrentLanguage());
+	            if (!_translator.Culture.Equals(culture))
+	            {
+	                _translator.Culture = culture;
 
-	            MessagingCenter.Send(this, MessagingConstants.LanguageChanged);
+	                MessagingCenter.Send(this, MessagingConstants.LanguageChanged);
+	            }
+	        }
+	        catch (Exception)
+	        {
+	            // A bad culture name keeps the current language, and the syncs after it still run
 	        }
         }
 

@@ -46,9 +46,11 @@ namespace BrilaRo.UiServices
                 // Stops scanning before popping the page so further results do not call SetResult
                 // a second time, which would throw.
                 scanPage.IsScanning = false;
+                // Completes the task before the pop, so the Disappearing that the pop raises finds
+                // it completed.
+                scannedCode.SetResult(result.Text);
                 // Navigation must run on the main thread, and the scan callback may not run there.
                 Device.BeginInvokeOnMainThread(async () => await _mainPage.Navigation.PopAsync(true));
-                scannedCode.SetResult(result.Text);
             };
             // The page also disappears after a successful scan; the IsCompleted check keeps that
             // from completing the task twice.

@@ -48,6 +48,7 @@ namespace BrilaRo.ViewModels
         public InfoPageViewModel() 
             : base(AppState.Info)
         {
+            MainMotorImage = DataManager.GetMachineFeatureIcon(MachineFeature.MainMotor, AreMachineFeaturesControllable);
         }
 
         #endregion

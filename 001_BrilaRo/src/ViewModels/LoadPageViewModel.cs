@@ -160,7 +160,7 @@ namespace BrilaRo.ViewModels
                 var enteredBendPartName = (string)id;
                 EnteredBendPartName = enteredBendPartName;
 
-                if( CurrentBendPartName == enteredBendPartName )
+                if( CurrentBendPartName == enteredBendPartName && LoadBendPart.CanExecute( null ) )
                 {
                     LoadBendPart.Execute( null );
                 }

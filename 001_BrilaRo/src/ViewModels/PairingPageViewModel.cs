@@ -21,18 +21,19 @@ namespace BrilaRo.ViewModels
             : base(AppState.Pairing)
         {
 			// Expects "host|webPort|tcpPort|key"; it only runs when IsPairingCodeValid holds, so
-			// the split always yields four parts here.
+			// the split always yields four parts here. A port out of range or an IPv6 host still
+			// fails to make a Uri, which the catch reports.
 			PairWithMachine = new Command(
 				async() =>
 				{
-					var pairingData = PairingCode.Split ('|');
-					var machineAddress = pairingData [0];
-					var tcpAddress = new Uri (string.Format ("net.tcp://{0}:{1}", machineAddress, pairingData[2]));
-					var webServiceAddress = new Uri (string.Format ("http://{0}:{1}", machineAddress, pairingData[1]));
-					var pairingKey = pairingData [3];
-
 					try
 					{
+						var pairingData = PairingCode.Split ('|');
+						var machineAddress = pairingData [0];
+						var tcpAddress = new Uri (string.Format ("net.tcp://{0}:{1}", machineAddress, pairingData[2]));
+						var webServiceAddress = new Uri (string.Format ("http://{0}:{1}", machineAddress, pairingData[1]));
+						var pairingKey = pairingData [3];
+
                         // Moves to the waiting state before connecting so the UI shows a
                         // transition while the await is pending.
                         MachineProxy.RequestStateChange(AppState.WaitingForStateTransition);
@@ -40,6 +41,7 @@ namespace BrilaRo.ViewModels
 					}
 					catch (Exception)
 					{
+						await UserInterfaceServices.ShowAlertDialog(Translator.Error, Translator.PairingFailed);
 					}
 				}, 
                 () => IsPairingCodeValid && !IsScanning);

@@ -103,9 +103,7 @@ namespace BrilaRo.ViewModels
             CurrentSetup = null;
             Setups.Clear();
 
-            // These stations are not unsubscribed here; ShowStationsOfSelectedSetup replaces them
-            // later through ClearStationList.
-            Stations.Clear();
+            ClearStationList();
             Tools.Clear();
 
             int i = 0;

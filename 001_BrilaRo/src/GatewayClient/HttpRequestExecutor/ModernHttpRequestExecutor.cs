@@ -28,6 +28,7 @@ namespace BrilaRo.GatewayClient.HttpRequestExecutor
 			_basicAuthenticationString = Convert.ToBase64String(authBytes);
 			HandlePairingKeyRevocation = handlePairingKeyRevocation;
 
+			_client?.Dispose();
 			_client = CreateHttpClient();
 		}
 
