@@ -518,7 +518,7 @@ namespace BrilaRo.GatewayClient
             }
             var lowerSegments = lower.ToolSegments.Select(x => new ToolSegment(x.Length, x.UnitString, this.MapHorn(x.LeftHorn), this.MapHorn(x.RightHorn))).ToList();
             var lowerPos = new ToolPosition(lower.ToolPosition.LeftOffset, lower.ToolPosition.TotalLength, lower.ToolPosition.UnitString);
-            var loweTool = new ToolSetup(lower.Name, lowerPos, lowerSegments, lowerImage);
+            var lowerTool = new ToolSetup(lower.Name, lowerPos, lowerSegments, lowerImage);
 
             var upper = setup.UpperToolSetup;
             ImageData upperImage = null;
@@ -535,7 +535,7 @@ namespace BrilaRo.GatewayClient
             {
                 setupImage = new ImageData(setup.SetupImage.Height, setup.SetupImage.Width, setup.SetupImage.RawPngData);
             }
-            return new ToolStationSetup(upperTool, loweTool, setupImage);
+            return new ToolStationSetup(upperTool, lowerTool, setupImage);
         }
 
         /// <summary>

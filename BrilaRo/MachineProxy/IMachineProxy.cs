@@ -30,7 +30,7 @@ namespace BrilaRo.MachineProxy
         /// Uses separate endpoints for requests and for pushed notifications, both authorised by
         /// the pairing key.
         /// </summary>
-        Task ConnectToMachine(Uri webApiEndpoint, Uri notificationEnpoint, string pairingKey);
+        Task ConnectToMachine(Uri webApiEndpoint, Uri notificationEndpoint, string pairingKey);
         Task DisconnectFromMachine();
         /// <summary>
         /// Returns whether the load succeeded. Call CanLoadBendPart first.

@@ -114,7 +114,7 @@ namespace BrilaRo.MachineProxy
 			}
 		}
 
-        public async Task ConnectToMachine(Uri webApiEndpoint, Uri notificationEnpoint, string pairingKey)
+        public async Task ConnectToMachine(Uri webApiEndpoint, Uri notificationEndpoint, string pairingKey)
 		{
 		    try
 		    {
@@ -157,7 +157,7 @@ namespace BrilaRo.MachineProxy
 		        else
 		        {
 		            var notificationReceiver = new SocketNotificationReceiver();
-		            notificationReceiver.Configure(notificationEnpoint, pairingKey);
+		            notificationReceiver.Configure(notificationEndpoint, pairingKey);
 		            _machineNotificationReceiver = notificationReceiver;
 		        }
 
@@ -449,9 +449,7 @@ namespace BrilaRo.MachineProxy
 
 			try
 			{
-				var backGuage = _apiClient.GetCurrentProductionStep();
-
-				CurrentBendProcessStep = backGuage;
+				CurrentBendProcessStep = _apiClient.GetCurrentProductionStep();
 
                 MessagingCenter.Send(this, MessagingConstants.BendProcessStepChanged);
 			}
