@@ -66,7 +66,7 @@ namespace BrilaRo.GatewayClient
                 // The body is empty because the feature and state are carried in the path.
                 return this._httpRequestExecutor.Post(requestUri, new StringContent(string.Empty));
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -95,7 +95,7 @@ namespace BrilaRo.GatewayClient
                                                    detailsDto.LowerToolClampingState);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -118,7 +118,7 @@ namespace BrilaRo.GatewayClient
                     return this.MapMachineState(dto.Current);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -136,7 +136,7 @@ namespace BrilaRo.GatewayClient
                 var content = new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json");
                 return this._httpRequestExecutor.Put(requestUri, content);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -152,11 +152,10 @@ namespace BrilaRo.GatewayClient
                 if (!string.IsNullOrEmpty(response))
                 {
                     var dto = JsonConvert.DeserializeObject<BendPartDto>(response);
-                    var tempBendpart = this.MapBendPart(dto);
-                    return tempBendpart;
+                    return this.MapBendPart(dto);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -180,10 +179,10 @@ namespace BrilaRo.GatewayClient
                     var dto = JsonConvert.DeserializeObject<List<AvailableBendPartDto>>(response);
                     // ToList forces the mapping inside the try so mapping errors are caught here
                     // rather than during caller enumeration.
-                    return this.MapBendPart(dto).ToList();
+                    return this.MapAvailableBendParts(dto).ToList();
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -201,7 +200,7 @@ namespace BrilaRo.GatewayClient
                 var content = new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json");
                 return this._httpRequestExecutor.Put(requestUri, content);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -221,7 +220,7 @@ namespace BrilaRo.GatewayClient
                     return this.MapCorrectionFavorites(dto).ToList();
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -237,7 +236,7 @@ namespace BrilaRo.GatewayClient
                 var content = new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json");
                 return this._httpRequestExecutor.Put(requestUri, content);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -255,7 +254,7 @@ namespace BrilaRo.GatewayClient
                     return JsonConvert.DeserializeObject<int>(response);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -273,7 +272,7 @@ namespace BrilaRo.GatewayClient
                 var content = new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json");
                 return this._httpRequestExecutor.Put(requestUri, content);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
@@ -288,11 +287,10 @@ namespace BrilaRo.GatewayClient
 
                 if (!string.IsNullOrEmpty(response))
                 {
-                    var language = JsonConvert.DeserializeObject<LanguageDto>(response).Language;
-                    return language;
+                    return JsonConvert.DeserializeObject<LanguageDto>(response).Language;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -310,11 +308,10 @@ namespace BrilaRo.GatewayClient
                 {
                     // The body is expected to be a bare "true" or "false"; anything else throws
                     // and gives false.
-                    var pendingChanges = bool.Parse(response);
-                    return pendingChanges;
+                    return bool.Parse(response);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -335,7 +332,7 @@ namespace BrilaRo.GatewayClient
                     return new NotificationMode(dto.UsePolling, TimeSpan.FromMilliseconds(dto.PollingIntervalMs));
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -355,7 +352,7 @@ namespace BrilaRo.GatewayClient
                     return notifications.Notifications;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
 
@@ -380,13 +377,13 @@ namespace BrilaRo.GatewayClient
                 var content = new StringContent(JsonConvert.SerializeObject(dto), Encoding.UTF8, "application/json");
                 return this._httpRequestExecutor.Post(requestUri, content);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return false;
             }
         }
 
-        private IEnumerable<AvailableBendPart> MapBendPart(List<AvailableBendPartDto> parts)
+        private IEnumerable<AvailableBendPart> MapAvailableBendParts(List<AvailableBendPartDto> parts)
         {
             return parts.Select(x => new AvailableBendPart(x.Name, x.Image));
         }

@@ -78,7 +78,7 @@ namespace BrilaRo.GatewayClient
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             }

@@ -73,8 +73,7 @@ namespace BrilaRo.GatewayClient.HttpRequestExecutor
 
 			if (response.IsSuccessStatusCode)
 			{
-				var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-				return content;
+				return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 			}
 
 			if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
@@ -99,12 +98,10 @@ namespace BrilaRo.GatewayClient.HttpRequestExecutor
 
 		HttpClient CreateHttpClient()
 		{
-			var client = new HttpClient(new ModernHttpClient.NativeMessageHandler())
+			return new HttpClient(new ModernHttpClient.NativeMessageHandler())
 			{
 				DefaultRequestHeaders =	{ Authorization = new AuthenticationHeaderValue("Basic", _basicAuthenticationString) }
 			};
-
-			return client;
 		}
 	}
 }
