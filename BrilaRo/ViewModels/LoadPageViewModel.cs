@@ -138,8 +138,7 @@ namespace BrilaRo.ViewModels
                 // those changes are not saved.
                 if( MachineProxy.HasBendPartPendingChanges() )
                 {
-                    var question = await UserInterfaceServices.ShowYesNoQuestion( Translator.SavePendingChangesQuestion );
-                    saveLastChanges = question;
+                    saveLastChanges = await UserInterfaceServices.ShowYesNoQuestion( Translator.SavePendingChangesQuestion );
                 }
 
                 if( !MachineProxy.LoadBendPart( EnteredBendPartName, saveLastChanges ) )

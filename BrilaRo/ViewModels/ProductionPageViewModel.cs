@@ -255,8 +255,7 @@ namespace BrilaRo.ViewModels
         {
             SelectFavorite = new Command( ( obj ) =>
             {
-                var favorite = (CorrectionFavorite)obj;
-                SelectedFavorite = favorite;
+                SelectedFavorite = (CorrectionFavorite)obj;
                 // Selecting a favorite always starts the editor with an empty expression.
                 CorrectionValue = string.Empty;
                 ShowCorrectionEditor = true;
@@ -271,8 +270,7 @@ namespace BrilaRo.ViewModels
 
             EnterNumber = new Command( ( obj ) =>
             {
-                var number = (string)obj;
-                CorrectionValue = CorrectionValue + number;
+                CorrectionValue = CorrectionValue + (string)obj;
             } );
 
             EnterMin = new Command( () =>
@@ -448,8 +446,8 @@ namespace BrilaRo.ViewModels
 
         private async System.Threading.Tasks.Task ExecuteCorrection( string mode )
         {
-            var apply = MapOvertakeMode( mode );
-            if( apply == OvertakeMode.None )
+            var overtakeMode = MapOvertakeMode( mode );
+            if( overtakeMode == OvertakeMode.None )
             {
                 ShowCorrectionEditor = false;
                 return;
@@ -462,13 +460,13 @@ namespace BrilaRo.ViewModels
             // decimal separator. A bare "-" or an empty string fails to parse and shows the error.
             if( double.TryParse( CorrectionValue , System.Globalization.NumberStyles.Any , System.Globalization.CultureInfo.InvariantCulture , out value ) )
             {
-                var correction = new Correction( SelectedFavorite.CorrectionType.CorrectionId , value , apply );
+                var correction = new Correction( SelectedFavorite.CorrectionType.CorrectionId , value , overtakeMode );
                 worked = MachineProxy.ApplyCorrection( correction );
             }
 
             if( !worked )
             {
-                // Some error occured
+                // Some error occurred
                 await UserInterfaceServices.ShowAlertDialog( Translator.Error , Translator.InvalidCorrection );
             }
             else

@@ -72,9 +72,7 @@ namespace BrilaRo.ViewModels
 
         private void UpdateToolLists()
         {
-            var bendPart = MachineProxy.CurrentBendPart;
-
-            _toolSetups = DataManager.GetToolList( bendPart );
+            _toolSetups = DataManager.GetToolList( MachineProxy.CurrentBendPart );
 
             PopulateSetupList();
 
@@ -156,18 +154,18 @@ namespace BrilaRo.ViewModels
 
             var stations = Stations.Where( x => x.IsSelected );
 
-            var uniqueToolsOfStation = new List<ToolSegmentDescription>();
+            var toolsOfStations = new List<ToolSegmentDescription>();
             foreach( var selectedStation in stations )
             {
                 var station = _toolSetups[selectedStation.SetupIndex][selectedStation.StationIndex];
                 var lowerTools = station.LowerToolSetup.Segments.Select( x => new ToolSegmentDescription( station.LowerToolSetup.Name , x.Length , x.UnitString , x.LeftHorn , x.RightHorn ) ).ToList();
                 var upperTools = station.UpperToolSetup.Segments.Select( x => new ToolSegmentDescription( station.UpperToolSetup.Name , x.Length , x.UnitString , x.LeftHorn , x.RightHorn ) ).ToList();
 
-                uniqueToolsOfStation.AddRange( lowerTools );
-                uniqueToolsOfStation.AddRange( upperTools );
+                toolsOfStations.AddRange( lowerTools );
+                toolsOfStations.AddRange( upperTools );
             }
 
-            foreach( var toolSegment in uniqueToolsOfStation )
+            foreach( var toolSegment in toolsOfStations )
             {
                 // Segments with the same Id are merged into one entry and counted in Amount. The
                 // first instance found is the one kept in the list.
