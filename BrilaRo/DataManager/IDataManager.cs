@@ -20,7 +20,7 @@ namespace BrilaRo.DataManager
         /// <summary>
         /// Each inner list holds the station setups of one tool setup.
         /// </summary>
-        List<List<ToolStationSetup>> GetToolList(string part);
+        List<List<ToolStationSetup>> GetToolList(string bendPartId);
         void CacheAvailableBendParts(IEnumerable<AvailableBendPart> bendParts);
         List<AvailableBendPart> GetAvailableBendParts();
         ImageSource GetPreviewOfAvailableBendPart(string bendPartId);
